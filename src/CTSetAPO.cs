@@ -461,6 +461,19 @@ internal class CTSetAPO
         return CTSetAPO.CTSetAPOPropFnEntryString(this.CTSETAPOPROP_FN_SetDevice, AID, null);
     }
 
+    public uint ShowDeviceSelection(string ACaption, string ABody)
+    {
+        tagENDPOINT_SELECTION_DIALOG_INFO tagDlgInfo = new tagENDPOINT_SELECTION_DIALOG_INFO();
+        tagDlgInfo.dwSize = (uint)Marshal.SizeOf(tagDlgInfo);
+        tagDlgInfo.bRender = true;
+        tagDlgInfo.bCTDevice = true;
+        tagDlgInfo.lpwszCaption = ACaption;
+        tagDlgInfo.lpwszBody = ABody;
+        tagDlgInfo.lpOutputAPOEffectsCollection = IntPtr.Zero;
+        tagDlgInfo.lpInputAPOEffectsCollection = IntPtr.Zero;
+        return CTSetAPO.CTSetAPOSetDeviceSeletion(this.CTSETAPOPROP_FN_SelectEndpointEx, ref tagDlgInfo, 0u);
+    }
+
     public void RestoreDefault()
     {
         uint param = this.CTSETAPOPROP_FEATURE_DORVETROSpeakerMode | this.CTSETAPOPROP_FEATURE_DORVETROSpkEQ | this.CTSETAPOPROP_FEATURE_DORVETROCrystalizer | this.CTSETAPOPROP_FEATURE_THXXBass | this.CTSETAPOPROP_FEATURE_SimpleSurround;

@@ -2,6 +2,16 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
+/// <summary>
+/// The device's speaker modes, as CTSetAPO reports and takes them in nCurValue.
+/// </summary>
+public enum enumEffGrpSpkMode
+{
+    eEE_Speaker = CTSetAPO.CTSETAPOPROP_SPEAKER_MODE_EXTERNAL,
+    eEE_Hp = CTSetAPO.CTSETAPOPROP_SPEAKER_MODE_INTEGRATED,
+    eEE_Hps = CTSetAPO.CTSETAPOPROP_SPEAKER_MODE_HEADPHONE
+}
+
 public enum CTPROPRIETARYAPOINPUTEFFECTTYPE
 {
     CTPROPRIETARYAPOINPUTEFFECTTYPE_PASSTHRU,

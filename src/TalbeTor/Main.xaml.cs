@@ -751,6 +751,7 @@ namespace TalbeTor
             Boolean bIsSetAppIDSucceed = mCTSetAPO.SetAppID(App.AppID, sAppName);
             if (bIsSetAppIDSucceed)
             {
+                this.SetSpkEQByPassGain();
                 AppLvlUpdateUI = true;
                 Boolean b1 = this.SetCrystalizer(true);
                 Boolean b2 = this.SetXBass(true);

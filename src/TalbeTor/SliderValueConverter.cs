@@ -13,6 +13,29 @@ using System.Windows.Controls;
 namespace TalbeTor
 {
     /// <summary>
+    /// Scales the front crystal image with the crystalizer slider: the value over MaxSliderValue.
+    /// </summary>
+    public class SliderToCrystalizerScaleConverter : IValueConverter
+    {
+        /// <summary>
+        /// The device's maximum crystalizer level, set by SetCrystalizer(true).
+        /// </summary>
+        public static double MaxSliderValue = 100;
+
+        public object Convert(object value, Type targetType, object parameter,
+           System.Globalization.CultureInfo culture)
+        {
+            return System.Convert.ToDouble(value) / MaxSliderValue;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter,
+            System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
+    /// <summary>
     /// CMSSFrontSpkOpacity滑动条设置对应的不透明度参数转换器
     /// </summary>
     public class DoubleToCMSSFrontSpkOpacityValueConverter : IValueConverter
