@@ -67,9 +67,8 @@ typedef struct
     EFFECT_INFO info;
 } EFFECT;
 
-/* The speaker modes of the device: external, integrated, headphone. */
-static const int32_t SPEAKER_MODES[] = { 0, 1, 2 };
-#define SPEAKER_MODE_COUNT (sizeof(SPEAKER_MODES) / sizeof(SPEAKER_MODES[0]))
+/* Index of the speaker mode in effects[]: its range lists the device's modes, external (0),
+   integrated (1) and headphone (2), so SetSpeakerMode takes only those. */
 #define SPEAKER_MODE_EFFECT 8
 
 static EFFECT effects[] =
@@ -198,12 +197,13 @@ EXPORT uint32_t CTSetAPOEffectInfoFnEntry(uint32_t cmdID, uint32_t Param1, EFFEC
     }
     if (cmdID == FN_ENUMSPEAKERMODE)
     {
-        if (Param1 >= SPEAKER_MODE_COUNT)
+        const EFFECT_INFO *modes = &effects[SPEAKER_MODE_EFFECT].info;
+        if (Param1 > (uint32_t)(modes->nMaxValue - modes->nMinValue))
         {
             return RESULT_FAILED;
         }
-        *Param2 = effects[SPEAKER_MODE_EFFECT].info;
-        Param2->nCurValue = SPEAKER_MODES[Param1];
+        *Param2 = *modes;
+        Param2->nCurValue = modes->nMinValue + (int32_t)Param1;
         return RESULT_SUCCESS;
     }
     for (i = 0; i < EFFECT_COUNT; i++)
