@@ -759,9 +759,18 @@ namespace TalbeTor
                 Boolean b4 = this.SetSimpleSurround(true);
                 this.SetCrossoverFrequency(true);
                 // Setting IsChecked raises ckboxPower_Checked, whose device writes are skipped
-                // because AppLvlUpdateUI is true here.
+                // because AppLvlUpdateUI is true here, but which overwrites all four flags with the
+                // box's state; saving and restoring them keeps the values just read from the device.
+                Boolean bTempCrystalizer = bCrystalizer;
+                Boolean bTempXBass = bXBass;
+                Boolean bTempTHXEQ = IsDORVETROMasterEnable;
+                Boolean bTempSimpleSurround = bSimpleSurround;
                 this.ckboxPower.IsChecked = (bCrystalizer && bXBass && IsDORVETROMasterEnable && bSimpleSurround);
                 this.ckboxPower.IsEnabled = (b1 || b2 || b3) || b4;
+                bCrystalizer = bTempCrystalizer;
+                bXBass = bTempXBass;
+                IsDORVETROMasterEnable = bTempTHXEQ;
+                bSimpleSurround = bTempSimpleSurround;
                 // The list must be built before SetSpeakerMode(true) maps the device's mode to an
                 // index in it.
                 this.InitializeSpeakerMode();
@@ -1028,8 +1037,9 @@ namespace TalbeTor
         /// <summary>
         /// Resolves the grids for nSelSpeaker and does nothing if the image grid did not change.
         /// Otherwise one storyboard hides all six speaker grids and makes the two current ones
-        /// visible, with all timelines at time zero, so the visible timelines for the current
-        /// grids, which come later in the storyboard, decide what shows.
+        /// visible, or the external ones, shown by default at start, when the mode is not listed.
+        /// All timelines are at time zero, so the visible timelines, which come later in the
+        /// storyboard, decide what shows.
         /// </summary>
         private void ShowSelectedSpeakerMode()
         {
@@ -1068,11 +1078,11 @@ namespace TalbeTor
                 }
                 else if (tl.Name == "ani_showspk_visible1")
                 {
-                    Storyboard.SetTargetName(tl, CurrentSpkImgGrid.Name);
+                    Storyboard.SetTargetName(tl, (CurrentSpkImgGrid ?? gridSpkExtImg).Name);
                 }
                 else if (tl.Name == "ani_showspk_visible2")
                 {
-                    Storyboard.SetTargetName(tl, CurrentSpkLabelGrid.Name);
+                    Storyboard.SetTargetName(tl, (CurrentSpkLabelGrid ?? gridSpkExtLabel).Name);
                 }
             }
             sb.Begin(this);
@@ -1800,7 +1810,8 @@ namespace TalbeTor
         /// <summary>
         /// Disables both arrows while the animation runs; SpeakerNavigation_Completed enables them
         /// again and writes the new mode. When no previous mode exists, the arrows are enabled
-        /// again at once and nSelSpeaker is left at -1.
+        /// again at once and nSelSpeaker is left at -1. When no mode is shown, the external grids
+        /// that show by default slide out.
         /// </summary>
         private void btnSpkNavLeftClick(object sender, RoutedEventArgs e)
         {
@@ -1830,15 +1841,15 @@ namespace TalbeTor
             {
                 if (tl.Name == "ani_spkmode_scrollleft_current_img")
                 {
-                    Storyboard.SetTargetName(tl, CurrentSpkImgGrid.Name);
+                    Storyboard.SetTargetName(tl, (CurrentSpkImgGrid ?? gridSpkExtImg).Name);
                 }
                 else if (tl.Name == "ani_spkmode_scrollleft_current_img_visible")
                 {
-                    Storyboard.SetTargetName(tl, CurrentSpkImgGrid.Name);
+                    Storyboard.SetTargetName(tl, (CurrentSpkImgGrid ?? gridSpkExtImg).Name);
                 }
                 else if (tl.Name == "ani_spkmode_scrollleft_current_lbl_visible")
                 {
-                    Storyboard.SetTargetName(tl, CurrentSpkLabelGrid.Name);
+                    Storyboard.SetTargetName(tl, (CurrentSpkLabelGrid ?? gridSpkExtLabel).Name);
                 }
                 else if (tl.Name == "ani_spkmode_scrollleft_next_img")
                 {
@@ -1889,15 +1900,15 @@ namespace TalbeTor
             {
                 if (tl.Name == "ani_spkmode_scrollright_current_img")
                 {
-                    Storyboard.SetTargetName(tl, CurrentSpkImgGrid.Name);
+                    Storyboard.SetTargetName(tl, (CurrentSpkImgGrid ?? gridSpkExtImg).Name);
                 }
                 else if (tl.Name == "ani_spkmode_scrollright_current_img_visible")
                 {
-                    Storyboard.SetTargetName(tl, CurrentSpkImgGrid.Name);
+                    Storyboard.SetTargetName(tl, (CurrentSpkImgGrid ?? gridSpkExtImg).Name);
                 }
                 else if (tl.Name == "ani_spkmode_scrollright_current_lbl_visible")
                 {
-                    Storyboard.SetTargetName(tl, CurrentSpkLabelGrid.Name);
+                    Storyboard.SetTargetName(tl, (CurrentSpkLabelGrid ?? gridSpkExtLabel).Name);
                 }
                 else if (tl.Name == "ani_spkmode_scrollright_next_img")
                 {

@@ -129,7 +129,7 @@ namespace TalbeTor
             // 100, so it fades in as the front fades out.
             if (System.Convert.ToInt32(value) <= 20)
             {
-                return 0;
+                return 0.0;
             }
             else if (System.Convert.ToInt32(value) <= 40)
             {
