@@ -1158,9 +1158,9 @@ namespace TalbeTor
         }
 
         /// <summary>
-        /// Handles device events by number. One group rereads all effects into the controls;
-        /// another rereads the speaker mode and crossover; 2117 reinitializes everything, or defers
-        /// it while the window is minimized or hidden. Writes stay suppressed throughout, and stay
+        /// Handles device events. The effect events reread all effects into the controls; the
+        /// speaker mode event rereads the speaker mode and crossover; the endpoint event
+        /// reinitializes everything, or defers it while the window is minimized or hidden. Writes stay suppressed throughout, and stay
         /// suppressed afterwards when initialization is deferred. It always reports success once
         /// Init has succeeded.
         /// </summary>
@@ -1173,10 +1173,10 @@ namespace TalbeTor
             AppLvlUpdateUI = true;
             switch (eEvent)
             {
-                case 2136:
-                case 2140:
-                case 2141:
-                case 2144:
+                case CTSetAPO.CADISPI_EVENT_ACTIVITY_THXCRYSTALIZER:
+                case CTSetAPO.CADISPI_EVENT_ACTIVITY_THXBASS:
+                case CTSetAPO.CADISPI_EVENT_ACTIVITY_THXSPEAKEREQ:
+                case CTSetAPO.CADISPI_EVENT_ACTIVITY_SIMPLESURROUND:
                     {
                         Boolean b1 = SetCrystalizer(true);
                         Boolean b2 = SetXBass(true);
@@ -1198,13 +1198,13 @@ namespace TalbeTor
                         bSimpleSurround = bTempSimpleSurround;
                         break;
                     }
-                case 2142:
+                case CTSetAPO.CADISPI_EVENT_ACTIVITY_SPEAKERMODE:
                     {
                         this.SetSpeakerMode(true);
                         this.SetCrossoverFrequency(true);
                         break;
                     }
-                case 2117:
+                case CTSetAPO.CADISPI_EVENT_ACTIVITY_ENDPOINTENUM:
                     if ((WindowState == WindowState.Minimized) || !this.IsVisible)
                     {
                         DelayDeviceInit = true;
