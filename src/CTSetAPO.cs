@@ -151,19 +151,19 @@ internal class CTSetAPO
         bool result;
         try
         {
-            uint flag = CTSetAPO.CTSetAPOPropFnEntryInit(this.CTSETAPOPROP_FN_Init, AHwd, AAppLang);
-            if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+            uint hr = CTSetAPO.CTSetAPOPropFnEntryInit(this.CTSETAPOPROP_FN_Init, AHwd, AAppLang);
+            if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
             {
                 result = true;
             }
             else
             {
-                result = (false);
+                result = false;
             }
         }
         catch (Exception)
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
@@ -172,7 +172,7 @@ internal class CTSetAPO
     {
         try
         {
-            uint flag = CTSetAPO.CTSetAPOPropFnEntryInit(this.CTSETAPOPROP_FN_UnInit, IntPtr.Zero, 0u);
+            CTSetAPO.CTSetAPOPropFnEntryInit(this.CTSETAPOPROP_FN_UnInit, IntPtr.Zero, 0u);
         }
         catch (Exception)
         {
@@ -181,95 +181,95 @@ internal class CTSetAPO
 
     public void SetAPOCallBackFn(AppLevelCallBack AFunc)
     {
-        uint flag = CTSetAPO.CTSetAPOCallBackFnEntry(this.CTSETAPOPROP_FN_RegAPOCallback, AFunc, IntPtr.Zero);
+        CTSetAPO.CTSetAPOCallBackFnEntry(this.CTSETAPOPROP_FN_RegAPOCallback, AFunc, IntPtr.Zero);
     }
 
     public bool SetAppID(string AAppID, string AAppName)
     {
-        uint flag = CTSetAPO.CTSetAPOPropFnEntryString(this.CTSETAPOPROP_FN_SetAppIDAndFriendlyName, AAppID, AAppName);
+        uint hr = CTSetAPO.CTSetAPOPropFnEntryString(this.CTSETAPOPROP_FN_SetAppIDAndFriendlyName, AAppID, AAppName);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
 
     public bool GetCMSSInfo(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetTHXCMSSInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetTHXCMSSInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
 
     public void SetCMSSInfo(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetTHXCMSSInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetTHXCMSSInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
     }
 
     public bool GetCrystalizer(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetDORVETROCrystalizerInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetDORVETROCrystalizerInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
 
     public void SetCrystalizer(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetDORVETROCrystalizerInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetDORVETROCrystalizerInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
     }
 
     public bool GetXBass(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetXBassInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetXBassInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
 
     public void SetXBass(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetXBassInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetXBassInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
     }
 
     public bool GetXBassEnable(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetXBassInfo, this.CTSETAPOPROP_EFFECT_Enable, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetXBassInfo, this.CTSETAPOPROP_EFFECT_Enable, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
@@ -281,87 +281,87 @@ internal class CTSetAPO
 
     public bool GetCrossoverFrequency(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetCrossOverFreqInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetCrossOverFreqInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
 
     public void SetCrossoverFrequency(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetCrossOverFreqInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetCrossOverFreqInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
     }
 
     public bool GetSVM(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetTHXSVMInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetTHXSVMInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
 
     public void SetSVM(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetTHXSVMInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetTHXSVMInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
     }
 
     public bool GetDialogAdvantage(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetDialogAdvInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetDialogAdvInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
 
     public void SetDialogAdvantage(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetDialogAdvInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetDialogAdvInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
     }
 
     public bool GetTHXEQ(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetDORVETROSpkEQEnable, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetDORVETROSpkEQEnable, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
 
     public void SetTHXEQ(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetDORVETROSpkEQEnable, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetDORVETROSpkEQEnable, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
     }
 
     public void SetSpkEQByPassGain(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetDORVETROSpkEQAttenuationInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetDORVETROSpkEQAttenuationInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
     }
 
     public uint GetSpeakerModeInfo(uint APOIndex, ref tagEFFECT_INFO AEffectInfo)
@@ -371,15 +371,15 @@ internal class CTSetAPO
 
     public bool GetSpeakerMode(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetSpeakerMode, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetSpeakerMode, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
@@ -396,62 +396,62 @@ internal class CTSetAPO
 
     public void SetSubwooferBoostEnable(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetXBassSubwooferBoostInfo, this.CTSETAPOPROP_EFFECT_Enable, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetXBassSubwooferBoostInfo, this.CTSETAPOPROP_EFFECT_Enable, ref AEffectInfo);
     }
 
     public bool GetSimpleSurround(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetSimpleSurroundInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetSimpleSurroundInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
 
     public void SetSimpleSurround(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetSimpleSurroundInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetSimpleSurroundInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
     }
 
     public bool GetDORVETROMasterOnOff(ref tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetDORVETROMasterOnOffInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        uint hr = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_GetDORVETROMasterOnOffInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
         bool result;
-        if (flag == CTSetAPO.CTSETAPOPROP_RESULT_Success)
+        if (hr == CTSetAPO.CTSETAPOPROP_RESULT_Success)
         {
             result = true;
         }
         else
         {
-            result = (false);
+            result = false;
         }
         return result;
     }
 
     public void SetDORVETROMasterOnOff(tagEFFECT_INFO AEffectInfo)
     {
-        uint flag = CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetDORVETROMasterOnOffInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
+        CTSetAPO.CTSetAPOEffectInfoFnEntry(this.CTSETAPOPROP_FN_SetDORVETROMasterOnOffInfo, this.CTSETAPOPROP_EFFECT_All, ref AEffectInfo);
     }
 
     public string GetEndpointID()
     {
         StringBuilder stringBuilder = new StringBuilder(256);
-        uint flag = CTSetAPO.CTGetAPOPropFnEntryEndpointID(this.CTSETAPOPROP_FN_GetLastDevice, stringBuilder, stringBuilder.Capacity);
-        string text = stringBuilder.ToString();
+        CTSetAPO.CTGetAPOPropFnEntryEndpointID(this.CTSETAPOPROP_FN_GetLastDevice, stringBuilder, stringBuilder.Capacity);
+        string endpointID = stringBuilder.ToString();
         string result;
-        if (text != "")
+        if (endpointID != "")
         {
-            result = text;
+            result = endpointID;
         }
         else
         {
-            result = ("-1");
+            result = "-1";
         }
         return result;
     }
@@ -477,6 +477,6 @@ internal class CTSetAPO
     public void RestoreDefault()
     {
         uint param = this.CTSETAPOPROP_FEATURE_DORVETROSpeakerMode | this.CTSETAPOPROP_FEATURE_DORVETROSpkEQ | this.CTSETAPOPROP_FEATURE_DORVETROCrystalizer | this.CTSETAPOPROP_FEATURE_THXXBass | this.CTSETAPOPROP_FEATURE_SimpleSurround;
-        uint flag = CTSetAPO.CTSetAPOPropFnEntryInteger(this.CTSETAPOPROP_FN_RestoreDefault, param, 0u);
+        CTSetAPO.CTSetAPOPropFnEntryInteger(this.CTSETAPOPROP_FN_RestoreDefault, param, 0u);
     }
 }

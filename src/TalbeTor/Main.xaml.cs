@@ -268,7 +268,6 @@ namespace TalbeTor
             // nSelSpeaker starts at -1, meaning no mode is shown until SetSpeakerMode(true) or the
             // test fallback picks one.
             listSpeakerMode = new List<String>();
-            listSpeakerMode.Clear();
             nSelSpeaker = -1;
 
             // Hide all grid at beginning
@@ -390,11 +389,7 @@ namespace TalbeTor
                                 // A speaker argument without a speaker mode starts from 0, so that
                                 // only its own failure adds 4.
                                 if (Result == -1) Result = 0; // No speaker mode specified, success
-                                if (SetCmdlineSpeaker(cmdSpeaker) == CTSetAPO.CTSETAPOPROP_RESULT_Success)
-                                {
-                                    Result = Result; // Success
-                                }
-                                else
+                                if (SetCmdlineSpeaker(cmdSpeaker) != CTSetAPO.CTSETAPOPROP_RESULT_Success)
                                 {
                                     Result += 4; // Speaker cannot set
                                 }
@@ -527,7 +522,7 @@ namespace TalbeTor
         /// </summary>
         private void MenuItemRunAtStartupClick(object sender, RoutedEventArgs e)
         {
-            SetRunAtStartup(!(Boolean)(miRunAtStartup.IsChecked));
+            SetRunAtStartup(!miRunAtStartup.IsChecked);
             miRunAtStartup.IsChecked = GetRunAtStartup();
             cmboxOptions.IsDropDownOpen = false;
         }
@@ -903,7 +898,6 @@ namespace TalbeTor
             {
                 return CTSetAPO.CTSETAPOPROP_RESULT_Failed;
             }
-            UInt32 hr;
             tagEFFECT_INFO tagEffect = new tagEFFECT_INFO();
             tagEffect.nEnable = 0;
             tagEffect.nCurValue = 0;
@@ -930,8 +924,7 @@ namespace TalbeTor
                 return CTSetAPO.CTSETAPOPROP_RESULT_Failed;
             }
 
-            hr = mCTSetAPO.SetSpeakerMode(tagEffect);
-            return hr;
+            return mCTSetAPO.SetSpeakerMode(tagEffect);
         }
 
         /// <summary>
@@ -944,7 +937,6 @@ namespace TalbeTor
             {
                 return CTSetAPO.CTSETAPOPROP_RESULT_Failed;
             }
-            UInt32 hr;
             tagEFFECT_INFO tagEffect = new tagEFFECT_INFO();
 
             if (ASpeaker == "1")
@@ -960,8 +952,7 @@ namespace TalbeTor
                 return CTSetAPO.CTSETAPOPROP_RESULT_Failed;
             }
 
-            hr = mCTSetAPO.SetXBassEnable(tagEffect);
-            return hr;
+            return mCTSetAPO.SetXBassEnable(tagEffect);
         }
 
         /// <summary>
@@ -1567,9 +1558,8 @@ namespace TalbeTor
                     System.Windows.MessageBox.Show(GetResourceString("resStrResetAppLangByRestart"), sAppName);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string strMsg = e.Message;
             }
         }
 
@@ -1659,9 +1649,8 @@ namespace TalbeTor
                 structAbt.strCredit1 = GetResourceString("resStrLogoCredit1");
                 ShowAboutBox(hwndSrc.Handle, ref structAbt);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string strMsg = e.Message;
             }
         }
         #endregion
@@ -1679,9 +1668,8 @@ namespace TalbeTor
             {
                 tempResStr = (String)this.FindResource(ResName);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string strMsg = e.Message;
             }
             return tempResStr;
         }
